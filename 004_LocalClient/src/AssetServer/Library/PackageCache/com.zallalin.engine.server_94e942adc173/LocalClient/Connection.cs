@@ -30,7 +30,7 @@ namespace Zallalin.Engine.Server
                 AlreadyConnected = false;
                 if (KeepAlive)
                 {
-                    ReconnectAsync();
+                    ReconnectAsync(port);
                 }
             };
         }
@@ -69,12 +69,12 @@ namespace Zallalin.Engine.Server
             connection?.Dispose();
         }
 
-        private async void ReconnectAsync()
+        private async void ReconnectAsync(int port)
         {
             Console.WriteLine("[ZALLALIN_SERVER] Restarting Websocket");
             await Task.Delay(2000);
             if (AlreadyConnected) return;
-            Connect();
+            Connect(port);
         }
     }
 }
