@@ -1,5 +1,5 @@
-#nullable enable
 // SceneExport is a plain stand-in for the exporter's glTF writer: no glTF is written, only scene.json
+#nullable enable
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
