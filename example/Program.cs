@@ -36,12 +36,6 @@ if (args.Length > 1)
 
 class GameSettings : SceneSettings
 {
-	public Gameplay gameplay = new Gameplay();
-}
-
-[Serializable]
-class Gameplay
-{
 	public int lives = 3;
 	public float speed = 2.5f;
 }

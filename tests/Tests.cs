@@ -70,12 +70,14 @@ public class Tests
 		public bool music = true;
 		public string label = "game";
 		public Quality quality = Quality.High;
+		public Texture empty;
 		public Texture texture = new Texture();
 	}
 
 	public class GameSettings : SceneSettings
 	{
 		public Nested nested = new Nested();
+		public int level = 2;
 	}
 
 	[Fact]
@@ -87,7 +89,7 @@ public class Tests
 
 		Directory.CreateDirectory(Path.GetDirectoryName(file));
 		var texture = "{path: 'Assets/sky.png', guid: '" + AssetDatabase.AssetPathToGUID("Assets/sky.png") + "'}";
-		AssertJson("{settings: {count: 3, speed: 1.5, music: true, label: 'game', quality: 'High', texture: " + texture + "}}", await Build(file));
+		AssertJson("{settings: {count: 3, speed: 1.5, music: true, label: 'game', quality: 'High', texture: " + texture + ", empty: null, level: 2}}", await Build(file));
 	}
 
 	[Fact]
@@ -99,7 +101,7 @@ public class Tests
 		new GameObject("Camera").AddComponent<Camera>();
 		var own = new GameObject("Own").AddComponent<Camera>().gameObject.AddComponent<CameraSkyboxData>();
 
-		AssertJson("{backgroundBlurriness: 0.5, backgroundIntensity: 2.0}", (await Build("scene.json"))["Camera"]["CameraSkyboxData"]);
+		AssertJson("{backgroundBlurriness: 0.5, backgroundIntensity: 2.0}", (await Build("scene.json"))["Camera"]["CameraSkyboxData"][0]);
 		Assert.Equal(new[] { own }, All<CameraSkyboxData>());
 
 		RenderSettings.skybox.shader = Shader.Find("Skybox/Procedural");
@@ -111,9 +113,10 @@ public class Tests
 	{
 		var materials = new[] { 1000, 2000, 2450, 3000 }.Select(queue => new Material(null) { renderQueue = queue, enableInstancing = queue == 2000 });
 		new GameObject("Renderer").AddComponent<Renderer>().sharedMaterials = materials.Append(null).ToArray();
+		new GameObject("Renderer").AddComponent<Renderer>();
 
 		var expected = "{enableInstancing: [false, true, false, false, false], renderOrder: [1000, 0, -50, 0, 0]}";
-		AssertJson(expected, (await Build("scene.json"))["Renderer"]["Renderer"]);
+		AssertJson("[" + expected + ", {}]", (await Build("scene.json"))["Renderer"]["Renderer"]);
 	}
 
 	[Fact]
@@ -130,6 +133,7 @@ public class Tests
 		Object.DestroyImmediate(first.gameObject);
 		var inactive = new GameObject("Inactive").AddComponent<ZallalinEditorSync>();
 		inactive.gameObject.SetActive(false);
+		Assert.Null(EditorSyncInstance.DoesExist(false));
 		Assert.Equal(inactive, EditorSyncInstance.DoesExist(true));
 	}
 

@@ -7,12 +7,11 @@ using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
 
-var port = args.Length > 0 ? args[0] : "1107";
+var port = args[0];
 var clients = new ConcurrentDictionary<WebSocket, bool>();
 var listener = new HttpListener();
 listener.Prefixes.Add($"http://127.0.0.1:{port}/zallalin-extension/");
 listener.Start();
-Console.WriteLine($"Listening on ws://127.0.0.1:{port}/zallalin-extension");
 while (true)
 	_ = Serve((await (await listener.GetContextAsync()).AcceptWebSocketAsync(null)).WebSocket);
 

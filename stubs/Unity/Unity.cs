@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine and UnityEditor API: only the members that the project calls, over one open scene
+// Stand-in for Unity's UnityEngine and UnityEditor: the members that the project calls, over one open scene
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -127,7 +127,6 @@ namespace UnityEditor
 		public static void CreateAsset(Object asset, string path) => paths[asset] = path;
 		public static string GetAssetPath(Object asset) => paths.GetValueOrDefault(asset, "");
 
-		// Unity keeps the id in the asset's .meta file; the stand-in derives it from the path
 		public static string AssetPathToGUID(string path) => new Guid(MD5.HashData(Encoding.UTF8.GetBytes(path))).ToString("N");
 	}
 

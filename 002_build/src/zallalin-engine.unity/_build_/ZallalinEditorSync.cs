@@ -53,7 +53,7 @@ namespace Zallalin.Engine.EditorSync
 
 				foreach (var i in UnityEngine.Object.FindObjectsByType<ZallalinEditorSync>(FindObjectsInactive.Include, FindObjectsSortMode.None))
 				{
-					if (i != inst && i && i.gameObject)
+					if (i != (inst ? inst : any) && i && i.gameObject)
 					{
 						Debug.Log("Deleting duplicate ZallalinEditorSync on " + i.gameObject.FullName() + " [DestroyImmediate]", i.gameObject);
 						GameObject.DestroyImmediate(i.gameObject);

@@ -42,6 +42,8 @@ namespace Zallalin.Engine
 					    writer.WriteValue(guid);
 					    writer.WriteEndObject();
 				    }
+				    else
+					    writer.WriteNull();
 				    break;
 			    }
 			    case SerializedPropertyType.LayerMask:

@@ -37,7 +37,7 @@ namespace Zallalin.Engine
 					writer.WriteStartObject();
 					while (prop.NextVisible(true))
 					{
-						if (prop.depth == 0)
+						if (prop.propertyType == SerializedPropertyType.Generic || prop.name == "m_Script")
 							continue;
 						writer.WritePropertyName(prop.name);
 						writer.WriteSerializedProperty(prop);

@@ -21,7 +21,7 @@ namespace Zallalin.Engine.Gltf
 		public static void Export(ExportContext context)
 		{
 			var emitters = Builder.CreateInstances<BaseAdditionalData>();
-			var scene = new Dictionary<string, Dictionary<string, object>>();
+			var scene = new Dictionary<string, Dictionary<string, List<object>>>();
 			foreach (var component in Object.FindObjectsByType<Component>(FindObjectsInactive.Include, FindObjectsSortMode.None))
 			{
 				var data = component.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
@@ -31,7 +31,8 @@ namespace Zallalin.Engine.Gltf
 					emitter.GetAdditionalData(context, component, data);
 				var name = component.gameObject.FullName();
 				scene.TryAdd(name, new());
-				scene[name][component.GetType().Name] = data.ToDictionary(pair => (string)pair.Item1!, pair => pair.Item2);
+				scene[name].TryAdd(component.GetType().Name, new());
+				scene[name][component.GetType().Name].Add(data.ToDictionary(pair => (string)pair.Item1!, pair => pair.Item2));
 			}
 			File.WriteAllText(Path.Combine(context.ProjectDirectory, "scene.json"), JsonConvert.SerializeObject(scene, Formatting.Indented));
 		}
