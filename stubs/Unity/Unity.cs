@@ -145,15 +145,14 @@ namespace UnityEditor
 
 	public class SerializedProperty
 	{
-		private readonly Queue<(string, int, Kind, object)> fields = new();
+		private readonly Queue<(string, Kind, object)> fields = new();
 		private object value;
 		public string name;
-		public int depth;
 		public Kind propertyType;
 
-		internal SerializedProperty(Object target) => Add(target, target.GetType(), 0);
+		internal SerializedProperty(Object target) => Add(target, target.GetType());
 
-		private void Add(object owner, Type type, int depth)
+		private void Add(object owner, Type type)
 		{
 			foreach (var field in type.GetFields(BindingFlags.Public | BindingFlags.Instance))
 			{
@@ -163,15 +162,15 @@ namespace UnityEditor
 					: t.IsDefined(typeof(SerializableAttribute), false) ? Kind.Generic : null;
 				if (kind == null || field.DeclaringType.Assembly == typeof(Object).Assembly) continue;
 				var value = owner == null ? null : field.GetValue(owner);
-				fields.Enqueue((field.Name, depth, kind.Value, value));
-				if (kind == Kind.Generic) Add(value, t, depth + 1);
+				fields.Enqueue((field.Name, kind.Value, value));
+				if (kind == Kind.Generic) Add(value, t);
 			}
 		}
 
 		public bool NextVisible(bool enterChildren)
 		{
 			if (fields.Count == 0) return false;
-			(name, depth, propertyType, value) = fields.Dequeue();
+			(name, propertyType, value) = fields.Dequeue();
 			return true;
 		}
 
