@@ -1,5 +1,4 @@
 using Zallalin.Engine.Core.References;
-using UnityEngine;
 using UnityEditor;
 
 namespace Zallalin.Engine

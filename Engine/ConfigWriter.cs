@@ -4,7 +4,6 @@ using JetBrains.Annotations;
 using Zallalin.Engine.Core;
 using Zallalin.Engine.Core.References;
 using Zallalin.Engine.Interfaces;
-using Zallalin.Engine.Utils;
 using Newtonsoft.Json;
 using UnityEditor;
 using UnityEngine;
@@ -38,9 +37,7 @@ namespace Zallalin.Engine
 			writer.WritePropertyName("type");
 			writer.WriteValue(nameof(Texture));
 			writer.WritePropertyName("path");
-			var path = AssetDatabase.GetAssetPath(value);
-			path = AssetReferenceUtils.GetPath(path);
-			writer.WriteValue(path);
+			writer.WriteValue(AssetReferenceUtils.GetPath(AssetDatabase.GetAssetPath(value)));
 			writer.WriteEndObject();
 		}
 

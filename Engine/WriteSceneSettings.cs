@@ -13,7 +13,7 @@ namespace Zallalin.Engine
 		public Task<bool> OnBuild(BuildStage stage, ExportContext context)
 		{
 			if (stage != BuildStage.BeforeBuild) return Task.FromResult(true);
-			var modulesDir = Utils.PathUtils.GetZallalinModulesFolder(context.ProjectDirectory);
+			var modulesDir = PathUtils.GetZallalinModulesFolder(context.ProjectDirectory);
 			if (modulesDir == null || !modulesDir.Exists)
 			{
 				return Task.FromResult(true);
