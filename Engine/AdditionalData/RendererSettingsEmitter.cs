@@ -18,7 +18,7 @@ namespace Zallalin.Engine.AdditionalData
 				{
 					var flags = renderer.sharedMaterials.Select(s => s && s.enableInstancing).ToArray();
 					additionalData.Add(("enableInstancing", flags));
-					var orderFlags = renderer.sharedMaterials.Select(s =>
+					var renderOrder = renderer.sharedMaterials.Select(s =>
 					{
 						if (!s) return 0;
 						var q = s.renderQueue;
@@ -27,7 +27,7 @@ namespace Zallalin.Engine.AdditionalData
 						else if (q >= 1750) q -= 2000;
 						return q;
 					}).ToArray();
-					additionalData.Add(("renderOrder", orderFlags));
+					additionalData.Add(("renderOrder", renderOrder));
 				}
 			}
 		}

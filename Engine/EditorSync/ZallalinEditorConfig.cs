@@ -7,8 +7,8 @@ namespace Zallalin.Engine.EditorSync
 		public object GetValue(string projectDirectory)
 		{
 			if (!EditorSyncInstance.DoesExist(false)) return null;
-			EditorSyncInstance.GetConfig(out var enabled, out var c, out var m, out var s);
-			return c || m || s ? "true" : null;
+			EditorSyncInstance.GetConfig(out _, out var components, out var materials, out var sceneCamera);
+			return components || materials || sceneCamera ? "true" : null;
 		}
 	}
 }
